@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 using UnityEngine.EventSystems;
 using System.Text;
 
@@ -535,6 +534,7 @@ void UpdateCheckingUI() {
     }
     
     allExams = orderedList;
+    cachedButtons = cachedButtons.OrderBy(b => b.transform.GetSiblingIndex()).ToList(); // 按鈕池跟著畫面順序
     SaveData(); // 執行真正的 JSON 存檔
 }
 public void OnClick_ConfirmComplete()

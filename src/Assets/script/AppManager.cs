@@ -4,12 +4,6 @@ using UnityEngine;
 // ==========================================
 // 核心數據結構
 // ==========================================
-[System.Serializable]
-public class SaveWrapper
-{
-    public List<ExamData> exams;
-}
-
 // --- 匯出用的外部格式 ---
 [System.Serializable]
 public class ExternalExamFormat
