@@ -248,9 +248,8 @@ public class Scene : IDisposable
         bool item = t.GetComponent<ExamButton>() != null;
         string line = string.Join(" ", item ? Below(t).SelectMany(Parts).Prepend($"{Items().ToList().IndexOf(t) + 1}.") : Parts(t));
         if (t.parent == root.transform) line = $"== {t.gameObject.name} == {line}";
-        if (line == "") { }
-        else if (line.StartsWith('[') && row == indent) screen.Insert(screen.Length - 1, " " + line);
-        else screen.AppendLine(indent + line);
+        if (line.StartsWith('[') && row == indent) screen.Insert(screen.Length - 1, " " + line);
+        else if (line != "") screen.AppendLine(indent + line);
         if (line != "") row = line.StartsWith('[') ? indent : null;
         if (!item) foreach (Transform child in t) Show(child, indent + "  ", screen);
     }

@@ -134,8 +134,8 @@ public class JobTests : IDisposable
         Assert.Contains("題號超出範圍，請重新輸入", Run("type number 6", "click go"));
         Assert.Contains("題號超出範圍，請重新輸入", Run("type number 0", "click go"));
         Assert.Contains("格式錯誤！請輸入數字", Run("type number x", "click go"));
-        Assert.Contains("== jumpPopup == \n  number: []\n  格式錯誤！請輸入數字", Run("type number", "click go"));
         Assert.DoesNotContain("格式錯誤", Run("click close", "click jump"));
+        Assert.Contains("== jumpPopup == \n  number: []\n  [go] [close]", Run("click go"));
         Assert.Contains("第 4 / 5 題\n  D\n", Run("type number 4", "click go"));
     }
 
