@@ -45,7 +45,7 @@ namespace UnityEngine.UI
     public class Text : MonoBehaviour
     {
         public string text = "";
-        public Color color = Color.black;
+        public Color color = new Color(0, 0, 0);
         public int fontSize = 14;
         public TextGenerationSettings GetGenerationSettings(Vector2 extents) => new TextGenerationSettings { fontSize = fontSize };
     }
