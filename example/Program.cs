@@ -153,6 +153,12 @@ public class Scene : IDisposable
     }
 
     static InputField Field(string name, Transform parent) => Make(name, parent, 1080, 100).AddComponent<InputField>();
+    // Typed text replaces the field's text and leaves the caret at its end.
+    static void Type(InputField field, string text)
+    {
+        field.text = text;
+        field.caretPosition = field.text.Length;
+    }
     static Sprite Icon(string name) => new Sprite { name = name };
 
     static Transform Popup(GameObject popup)
@@ -170,7 +176,7 @@ public class Scene : IDisposable
         switch (w[0])
         {
             case "click": if (!Click(w[1])) return $"no button {w[1]} to click\n"; break;
-            case "type": Find<InputField>(Top(), w[1]).text = w.Length > 2 ? w[2] : ""; break;
+            case "type": Type(Find<InputField>(Top(), w[1]), w.Length > 2 ? w[2] : ""); break;
             case "key": Input.Press(KeyCode.Return); break;
             case "drag": Drag(int.Parse(w[1]), int.Parse(w[2])); break;
             case "pause": paused = true; PlayerLoop.Pause(true); return "(paused)\n";
@@ -248,7 +254,7 @@ public class Scene : IDisposable
         bool item = t.GetComponent<ExamButton>() != null;
         string line = string.Join(" ", item ? Below(t).SelectMany(Parts).Prepend($"{Items().ToList().IndexOf(t) + 1}.") : Parts(t));
         if (t.parent == root.transform) line = $"== {t.gameObject.name} == {line}";
-        if (line.StartsWith('[') && row == indent) screen.Insert(screen.Length - 1, " " + line);
+        if (line.StartsWith('[') && row == indent) screen.Insert(screen.Length - Environment.NewLine.Length, " " + line);
         else if (line != "") screen.AppendLine(indent + line);
         if (line != "") row = line.StartsWith('[') ? indent : null;
         if (!item) foreach (Transform child in t) Show(child, indent + "  ", screen);

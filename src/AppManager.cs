@@ -276,6 +276,7 @@ public void OpenEditExamWindow(ExamData data) {
     } else {
         currentEditingExam.examName = name;
         currentEditingExam.answerKey = answers;
+        currentEditingExam.lastQuestionIndex = Mathf.Min(currentEditingExam.lastQuestionIndex, answers.Length - 1); // 答案變短時，進度不可超過最後一題
         currentEditingExam = null;
     }
 
@@ -863,11 +864,13 @@ public void OnAnswerValueChanged(string currentText)
     {
         // 取得目前游標位置
         int pos = answerInput.caretPosition;
+        int oldLen = answerInput.text.Length;
         
         // 在游標位置插入字符
         answerInput.text = answerInput.text.Insert(pos, charToAdd);
         
-        // 不要手動移動游標，這會導致中英/全半形切換時的離散誤差
+        // 游標移到插入的字元之後：用格式化後的長度差計算，不會有中英/全半形切換時的離散誤差
+        answerInput.caretPosition = pos + answerInput.text.Length - oldLen;
     }
 
     // 2. 退格函式

@@ -90,15 +90,16 @@ public class JobTests : IDisposable
     [Fact]
     public void EditExam_ChangesItInPlace()
     {
-        Start("Mock:ABCDE", "Other:AB");
+        Start("Mock:ABCDE:4", "Other:AB");
         string screen = Run("click 1.edit");
         Assert.Contains("編輯試卷", screen);
         Assert.Contains("name: [Mock]", screen);
         Assert.Contains("answers: [ABCDE]", screen);
         Assert.Contains("[keyboardMode (disabled)] [jsonMode (disabled)]", screen);
         screen = Run("type name Final", "type answers abc", "click save");
-        Assert.Contains("1. [main] Final (1/3)", screen);
+        Assert.Contains("1. [main] Final (3/3)", screen);
         Assert.DoesNotContain("3.", screen);
+        Assert.Contains("第 3 / 3 題", Run("click ok", "click 1.main", "click yes"));
     }
 
     [Fact]

@@ -68,7 +68,7 @@ namespace UnityEngine.UI
         int caret;
         public UnityEvent<string> onValueChanged = new UnityEvent<string>();
 
-        // Setting the text puts the caret at the end and, when it changes, tells the listeners.
+        // Setting the text keeps the caret where it was (within the new text) and, when it changes, tells the listeners.
         public string text
         {
             get => current;
@@ -76,7 +76,7 @@ namespace UnityEngine.UI
             {
                 if (current == (value ?? "")) return;
                 current = value ?? "";
-                caret = current.Length;
+                caret = Math.Min(caret, current.Length);
                 onValueChanged.Invoke(current);
             }
         }
