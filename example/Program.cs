@@ -153,13 +153,14 @@ public class Scene : IDisposable
     }
 
     static InputField Field(string name, Transform parent) => Make(name, parent, 1080, 100).AddComponent<InputField>();
+    static Sprite Icon(string name) => new Sprite { name = name };
+
     // Typed text replaces the field's text and leaves the caret at its end.
     static void Type(InputField field, string text)
     {
         field.text = text;
         field.caretPosition = field.text.Length;
     }
-    static Sprite Icon(string name) => new Sprite { name = name };
 
     static Transform Popup(GameObject popup)
     {
